@@ -65,7 +65,7 @@ namespace ValraDor.Xls.Biff {
 				case Record.RecordType.Formula:
 					var formula = new Formula(data, offset, length, globals);
 					VerifySize(formula.Row, formula.Column);
-					if(formula.Type == Formula.ResultType.String) {
+					if(formula.Type == Formula.ValueType.String) {
 						/* If the formular has a string output then the next recrod will be a 
 						   Record.RecordType.String record, but ALSO the record may be preceded
 						   by a Record.RecordType.Shrfmla or an Record.RecordType.Array

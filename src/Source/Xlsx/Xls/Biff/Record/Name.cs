@@ -44,7 +44,7 @@ namespace ValraDor.Xls.Biff.Records {
 				offset += stringLength;
 			}
 
-			if (data[offset] == (byte) PTG.ID.Area3d) {
+			if (data[offset] == (byte) PTG.PTGType.ptgArea3d) {
 				new PTGArea3d(data, offset+1, globals);
 			}
 		}
