@@ -7,12 +7,6 @@ namespace ValraDor.Xls.Biff.Cells {
 	/// RK values within them.
 	/// </summary>
 	internal class MulRK : Cell {
-		[Flags]
-		private enum RKType : byte {
-			Multiplied = 0x01,
-			Integer	= 0x02
-		}
-
 		private ArrayList cellValues = new ArrayList();
 
 		/// <summary>
@@ -29,22 +23,7 @@ namespace ValraDor.Xls.Biff.Cells {
 				ushort formatIndex = BitConverter.ToUInt16(data, offset);
 				uint encodedValue = BitConverter.ToUInt32(data, offset+2);
 
-				RKType type = (RKType) (byte) (encodedValue & 0x00000003);
-				if ((type & RKType.Integer) == RKType.Integer) {
-					double val = (int) (((int) encodedValue) & 0xFFFFFFFC) >> 2;
-					if ((type & RKType.Multiplied) == RKType.Multiplied) {
-						val /= 100;
-					}
-					cellValues.Add(Formatter.Format(val.ToString(), formatIndex, globals));
-				}
-				else {
-					double val = BitConverter.Int64BitsToDouble(((long) (encodedValue & 0xFFFFFFFC)) << 32);
-
-					if ((type & RKType.Multiplied) == RKType.Multiplied) {
-						val /= 100;
-					}
-					cellValues.Add(Formatter.Format(val.ToString(), formatIndex, globals));
-				}			
+				cellValues.Add(Formatter.Format(RK.Decode(encodedValue).ToString(), formatIndex, globals));
 				offset += 6;
 			}
 		}
