@@ -20,6 +20,23 @@ namespace ValraDor.Xls.Biff.Records {
 				int length = (int) data[offset + 2];
 				formatString = globals.Encoding.GetString(data, offset + 3, length);
 			} 
+			ReadFormatString(formatString);
+		}
+
+		/// <summary>
+		/// Constructor for a format that is not read from BIFF data, such as an XLSX numFmt.
+		/// </summary>
+		/// <param name="formatIndex">The index by which cell formats refer to this format.</param>
+		/// <param name="formatString">The format code.</param>
+		public Format(int formatIndex, string formatString) {
+			FormatIndex = formatIndex;
+			ReadFormatString(formatString);
+		}
+
+		/// <summary>
+		/// Tells from the format code whether the format shows a date or a time.
+		/// </summary>
+		private void ReadFormatString(string formatString) {
 			//MA/PM is ambiguous, remove ambiguity
 			formatString = formatString.Replace("AM/PM", "");
 			formatString = formatString.ToLower(CultureInfo.InvariantCulture);
