@@ -48,7 +48,7 @@ namespace ValraDor.Xls.Biff
 				if (formatIndex == 22 || (format != null && format.IsDate && format.IsTime)) {
 					double val = double.Parse(cellValue);
 					DateTime date = Date1904;
-					date = date.AddDays(val);
+					date = date.AddMilliseconds(Math.Round(val * 86400000));
 					cellValue = date.ToString();
 				} else if (
 					formatIndex == 14 ||
@@ -76,7 +76,7 @@ namespace ValraDor.Xls.Biff
 				) {
 					double val = double.Parse(cellValue);
 					DateTime date = Date1904;
-					date = date.AddDays(val);
+					date = date.AddMilliseconds(Math.Round(val * 86400000));
 					cellValue = date.ToShortDateString();
 				} else if (
 					formatIndex == 18 ||
@@ -92,7 +92,7 @@ namespace ValraDor.Xls.Biff
 				) {
 					double val = double.Parse(cellValue);
 					DateTime date = Date1904;
-					date = date.AddDays(val);
+					date = date.AddMilliseconds(Math.Round(val * 86400000));
 					cellValue = date.ToLongTimeString();
 				}
 			} catch {
