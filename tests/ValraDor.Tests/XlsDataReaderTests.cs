@@ -37,6 +37,14 @@ namespace ValraDor.Tests {
 		}
 
 		[Fact]
+		public void ReadsAnNAResultAsExcelWritesIt() {
+			using (var reader = new XlsDataReader(Workbooks.Path("na.xls"))) {
+				reader.Read();
+				Assert.Equal("#N/A", reader.GetString(1));
+			}
+		}
+
+		[Fact]
 		public void LoneRKNumbersReadAsTheirMulRKTwins() {
 			using (var reader = new XlsDataReader(Workbooks.Path("book.xls"))) {
 				reader.NextResult();

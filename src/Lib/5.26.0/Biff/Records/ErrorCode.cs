@@ -15,7 +15,7 @@ namespace ValraDor.Xls.Biff
 				case 0x17: return "#REF!";
 				case 0x1D: return "#NAME?";
 				case 0x24: return "#NUM!";
-				case 0x2A: return "#N/A!";
+				case 0x2A: return "#N/A";
 				default:   return null;
 			}
 		}
