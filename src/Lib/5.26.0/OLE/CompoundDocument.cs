@@ -378,7 +378,7 @@ namespace ValraDor.Xls.OLE
 			while(countsat < (int)Math.Ceiling((double)(countmiddle + countsat + countxsat) / (double)xsectormaxcount))
 			{
 				countsat = (int)Math.Ceiling((double)(countmiddle + countsat + countxsat) / (double)xsectormaxcount);
-				countxsat = (int)Math.Ceiling((double)Math.Min(0, countsat - 109) / (double)(xsectormaxcount - 1));
+				countxsat = (int)Math.Ceiling((double)Math.Max(0, countsat - 109) / (double)(xsectormaxcount - 1));
 			}
 
 			countmiddle += countsat;
@@ -509,9 +509,9 @@ namespace ValraDor.Xls.OLE
 					{
 						for(int j = 0; j < xsectormaxcount - 1; j++)
 						{
-							if (j < (countsat - 109) % (xsectormaxcount - 1) || i < countxsat - 1)
+							if (i * (xsectormaxcount - 1) + j < countsat - 109)
 							{
-								bw.Write(firstsat + (i * (xsectormaxcount - 1)) + j - 109);
+								bw.Write(firstsat + (i * (xsectormaxcount - 1)) + j + 109);
 							}
 							else
 							{
@@ -599,6 +599,12 @@ namespace ValraDor.Xls.OLE
 					num = 1;
 					foreach(byte[] array in smalls)
 					{
+						if (array.Length == 0)
+						{
+							// пустой поток не занимает малых секторов и не имеет записей в SSAT
+							da_dict[array] = SIDMarkers.EndOfChainSID;
+							continue;
+						}
 						da_dict[array] = num - 1;
 						for(int i = 0; i < (int)Math.Ceiling((double)array.Length / mssectors) - 1; i++)
 						{
