@@ -32,7 +32,8 @@ namespace ValraDor.Tests {
 					new[] { "two\r\nlines", "42", new DateTime(1999, 12, 31, 18, 30, 0).ToString(), "False" },
 					new[] { "", "", "", "#DIV/0!" },
 				}, sheets[0].Rows);
-				Assert.Equal(new[] { new[] { "Second", "-7", "3.25" } }, sheets[1].Rows);
+				// D1 is the formula ="formula"&" text", its result in a String record
+				Assert.Equal(new[] { new[] { "Second", "-7", "3.25", "formula text" } }, sheets[1].Rows);
 			}
 		}
 

@@ -61,7 +61,7 @@ namespace ValraDor.Xls.Biff {
 		}
 
 		public void Save(BinaryWriter output) {
-			output.Write(Value.Length);
+			output.Write((byte) Value.Length);
 			output.Write((byte) Option.HighByte);
 			output.Write(Encoding.Unicode.GetBytes( Value));
 		}

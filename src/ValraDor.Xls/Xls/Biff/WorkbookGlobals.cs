@@ -22,7 +22,7 @@ namespace ValraDor.Xls.Biff {
 		/// <summary>
 		/// System.Text.Encoding used for all Biff data which is not Unicode encoded.
 		/// </summary>
-		public Encoding Encoding = Encoding.Unicode;
+		public Encoding Encoding = Encoding.GetEncoding(1252);
 		/// <summary>
 		/// List of cell formatting descriptors
 		/// </summary>

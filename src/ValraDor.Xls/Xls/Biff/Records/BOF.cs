@@ -16,7 +16,7 @@ namespace ValraDor.Xls.Biff.Records {
 		public void Save(BinaryWriter output) {
 			Save(output, Record.RecordType.BOF, 0x10);
 			output.Write((UInt16) BiffVersion.Biff8);
-			output.Write( (UInt16)SubstreamType.WorkbookGlobals);
+			output.Write( (UInt16)type);
 			output.Write((ushort) 0x0D54);
 			output.Write((ushort) 0x7CC);
 			output.Write((uint) 0x81);

@@ -38,7 +38,7 @@ namespace ValraDor.Xls.Biff.Records {
 		/// </summary>
 		private void ReadFormatString(string formatString) {
 			//MA/PM is ambiguous, remove ambiguity
-			formatString = formatString.Replace("AM/PM", "");
+			formatString = formatString.Replace("AM/PM", "", StringComparison.OrdinalIgnoreCase);
 			formatString = formatString.ToLower(CultureInfo.InvariantCulture);
 			//For the most part, the lexing of the format is not our responsiblity,
 			//we only worry about dates/times, and those formats are unambiguous,

@@ -22,7 +22,7 @@ namespace ValraDor.Xls.Biff.Records {
 			}
 			else {
 				int length = BitConverter.ToInt16(data, offset);
-				this.Value = globals.Encoding.GetString(data, offset+2, length*2);			
+				this.Value = globals.Encoding.GetString(data, offset+2, length);			
 			}
 
 			if (this.Value.IndexOf('\n') > -1) {
