@@ -47,6 +47,16 @@ namespace ValraDor.Tests {
 		}
 
 		[Fact]
+		public void ReadsAPartWhoseCodeLengthRepeatRunsIntoTheDistanceCodes() {
+			// runs.xlsx, written with Go's archive/zip and compress/flate at its default level: in its worksheet's
+			// dynamic block, a repeat of the last literal/length code length runs on into the distance code lengths
+			using (var reader = new XlsxDataReader(Workbooks.Path("runs.xlsx"))) {
+				Assert.Equal(Enumerable.Range(1, 10).Select(r => new[] { new string('-', r * 7 % 31), string.Concat(Enumerable.Repeat("ab", r)), (r * r).ToString() }),
+					Workbooks.ReadAll(reader)[0].Rows);
+			}
+		}
+
+		[Fact]
 		public void RefusesAFileThatIsNotAWorkbook() {
 			var error = Assert.Throws<IOException>(() => new XlsxDataReader(Workbooks.Path("notabook.txt")));
 			Assert.Equal("This is not a valid Excel 2007+ (XLSX) document.", error.Message);

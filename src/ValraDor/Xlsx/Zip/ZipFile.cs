@@ -15,6 +15,7 @@ namespace ValraDor.Xlsx.Zip
 		{
 			LocalFile = 0x04034b50,
 			CentralDir = 0x02014b50,
+			DataDescriptor = 0x08074b50,
 			DigitalSignature = 0x05054b50,
 			Zip64DirRecord = 0x06064b50,
 			Zip64DirLocator = 0x07064b50,
@@ -47,14 +48,22 @@ namespace ValraDor.Xlsx.Zip
 		/// </summary>
 		public ZipFile(Stream data)
 		{
-			using (var reader = new BinaryReader(data))
+			// the archive in memory, where the central directory can be read for an entry with a data descriptor
+			MemoryStream archive = new MemoryStream();
+			using (data)
+			{
+				data.CopyTo(archive);
+			}
+			archive.Position = 0;
+			using (var reader = new BinaryReader(archive))
 			{
 				// local file       
 				Signature signature = (Signature)reader.ReadUInt32();
 				while (signature == Signature.LocalFile)
 				{
+					uint header = (uint)archive.Position - 4;
 					reader.ReadUInt16();
-					reader.ReadUInt16();
+					ushort flags = reader.ReadUInt16();
 					ushort method = reader.ReadUInt16();
 					reader.ReadUInt16();
 					reader.ReadUInt16();
@@ -67,6 +76,23 @@ namespace ValraDor.Xlsx.Zip
 
 					string name = Encoding.Default.GetString(reader.ReadBytes(nameLength));
 					reader.ReadBytes(extraLen);
+					if ((flags & 8) != 0)
+					{
+						// the sizes follow the data, in a data descriptor: take them from the entry's record in the central directory
+						byte[] bytes = archive.GetBuffer();
+						int record = (int)archive.Length - 22;
+						while (BitConverter.ToUInt32(bytes, record) != (uint)Signature.CentralDirEnd)
+						{
+							record--;
+						}
+						record = BitConverter.ToInt32(bytes, record + 16);
+						while (BitConverter.ToUInt32(bytes, record + 42) != header)
+						{
+							record += 46 + BitConverter.ToUInt16(bytes, record + 28) + BitConverter.ToUInt16(bytes, record + 30) + BitConverter.ToUInt16(bytes, record + 32);
+						}
+						compSize = BitConverter.ToUInt32(bytes, record + 20);
+						uncompSize = BitConverter.ToUInt32(bytes, record + 24);
+					}
 					byte[] compData = reader.ReadBytes((int)compSize);
 					byte[] data2 = null;
 					if (method == 8)
@@ -79,6 +105,11 @@ namespace ValraDor.Xlsx.Zip
 					}
 					nameLookup[name] = files.Count;
 					files.Add(data2);
+					if ((flags & 8) != 0)
+					{
+						// skip the data descriptor: its signature, where it has one, the CRC and the two sizes
+						reader.ReadBytes((Signature)reader.ReadUInt32() == Signature.DataDescriptor ? 12 : 8);
+					}
 					signature = (Signature)reader.ReadUInt32();
 				}
 
@@ -203,8 +234,10 @@ namespace ValraDor.Xlsx.Zip
 						}
 						InflaterHuffman huffman = new InflaterHuffman(codeLengths);
 						codeLengths = null; // not needed anymore
-						lencode = ReadLens(reader, huffman, numberOfLiLengthCodes);
-						codeLength = ReadLens(reader, huffman, numberOfDistanceCodes);
+						// one sequence of code lengths, as a repeat may run on from the literal/length codes into the distance codes
+						int[] lengths = ReadLens(reader, huffman, numberOfLiLengthCodes + numberOfDistanceCodes);
+						lencode = new InflaterHuffman(lengths[..numberOfLiLengthCodes]);
+						codeLength = new InflaterHuffman(lengths[numberOfLiLengthCodes..]);
 					}
 					else
 					{
@@ -255,8 +288,8 @@ namespace ValraDor.Xlsx.Zip
 		/// <param name="reader">The bit reader positioned at the code lengths</param>
 		/// <param name="huffman">The tree used to decode the code lengths</param>
 		/// <param name="count">The number of code lengths to read</param>
-		/// <returns>A Huffman tree built from the code lengths read</returns>
-		private static InflaterHuffman ReadLens(BitReader reader, InflaterHuffman huffman, int count)
+		/// <returns>The code lengths read</returns>
+		private static int[] ReadLens(BitReader reader, InflaterHuffman huffman, int count)
 		{
 			int[] result = new int[count];
 			int lastValue = 0;
@@ -294,7 +327,7 @@ namespace ValraDor.Xlsx.Zip
 					}
 				}
 			} while (resultCounter < count);
-			return new InflaterHuffman(result);
+			return result;
 		}
 	}
 }
