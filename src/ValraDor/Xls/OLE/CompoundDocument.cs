@@ -47,17 +47,17 @@ namespace ValraDor.Xls.OLE
 				throw new IOException("Invalid sector size in OLE2 compound document.");
 			}
 			// размер сектора
-			int csectors = (int)Math.Pow(2, sectorShift);
+			int sectorSize = (int)Math.Pow(2, sectorShift);
 			// количество элементов во внешнем SAT секторе
-			int xsectormaxcount = csectors / 4;
+			int sidsPerSector = sectorSize / 4;
 			// размер малого сектора
-			int mssectors = (int)Math.Pow(2, miniSectorShift);
+			int miniSectorSize = (int)Math.Pow(2, miniSectorShift);
 			// наибольшее возможное количество секторов в файле
-			int maxsectors = (ole2.Length - 512) / csectors + 1;
+			int maxsectors = (ole2.Length - 512) / sectorSize + 1;
 			// SID первого элемента каталога
 			int catalogsid = BitConverter.ToInt32(ole2, 48);
 			// порог размера для малого сектора
-			int sizelimit512 = BitConverter.ToInt32(ole2, 56);
+			int miniStreamCutoff = BitConverter.ToInt32(ole2, 56);
 			// SID первого элемента SSAT
 			int firstSSATsid = BitConverter.ToInt32(ole2, 60);
 			// SID первого элемента MSAT
@@ -72,9 +72,9 @@ namespace ValraDor.Xls.OLE
 					break;
 				}
 
-				for(int j = 0; j < xsectormaxcount; j++)
+				for(int j = 0; j < sidsPerSector; j++)
 				{
-					csats.Add(BitConverter.ToInt32(ole2, 512 + (c * csectors) + (j * 4)));
+					csats.Add(BitConverter.ToInt32(ole2, 512 + (c * sectorSize) + (j * 4)));
 				}
 			}
 			int xsatcount = 0;
@@ -84,19 +84,19 @@ namespace ValraDor.Xls.OLE
 				{
 					throw new IOException("Invalid sector chain in OLE2 compound document.");
 				}
-				for(int i = 0; i < xsectormaxcount - 1; i++)
+				for(int i = 0; i < sidsPerSector - 1; i++)
 				{
-					int c = BitConverter.ToInt32(ole2, 512 + (firstXSATsid * csectors) + (i * 4));
+					int c = BitConverter.ToInt32(ole2, 512 + (firstXSATsid * sectorSize) + (i * 4));
 					if (c != SIDMarkers.FreeSID)
 					{
-						for(int j = 0; j < xsectormaxcount; j++)
+						for(int j = 0; j < sidsPerSector; j++)
 						{
-							csats.Add(BitConverter.ToInt32(ole2, 512 + (c * csectors) + j * 4));
+							csats.Add(BitConverter.ToInt32(ole2, 512 + (c * sectorSize) + j * 4));
 						}
 					}
 				}
 				// Получение следующего XSAT-сектора
-				firstXSATsid = BitConverter.ToInt32(ole2, 512 + (firstXSATsid * csectors) + csectors - 4);
+				firstXSATsid = BitConverter.ToInt32(ole2, 512 + (firstXSATsid * sectorSize) + sectorSize - 4);
 			}
 			// получение главных секторов
 			ArrayList sectors = new ArrayList();
@@ -120,15 +120,15 @@ namespace ValraDor.Xls.OLE
 				{
 					throw new IOException("Invalid sector chain in OLE2 compound document.");
 				}
-				for(int i = 0; i < xsectormaxcount; i++)
+				for(int i = 0; i < sidsPerSector; i++)
 				{
-					ssats.Add(BitConverter.ToInt32(ole2, 512 + (firstSSATsid * csectors) + (i * 4)));
+					ssats.Add(BitConverter.ToInt32(ole2, 512 + (firstSSATsid * sectorSize) + (i * 4)));
 				}
 				firstSSATsid = NextSID(csats, firstSSATsid);
 			}
 			//получение второстепенных секторов
 			ArrayList short_sectors = new ArrayList();
-			sid = BitConverter.ToInt32(ole2, 512 + (catalogsid * csectors) + 116);
+			sid = BitConverter.ToInt32(ole2, 512 + (catalogsid * sectorSize) + 116);
 			while(sid != SIDMarkers.FreeSID && sid != SIDMarkers.EndOfChainSID)
 			{
 				if (short_sectors.Count > csats.Count)
@@ -141,7 +141,7 @@ namespace ValraDor.Xls.OLE
 			// создание корневого элемента
 			CompoundDocument root = new CompoundDocument();
 			// получение SID корневого шаблона
-			int rootSID = BitConverter.ToInt32(ole2, 512 + (catalogsid * csectors) + 76);
+			int rootSID = BitConverter.ToInt32(ole2, 512 + (catalogsid * sectorSize) + 76);
 			// заполнение корневого шаблона данными
 			Stack stack = new Stack();
 			if (rootSID != SIDMarkers.FreeSID)
@@ -149,7 +149,7 @@ namespace ValraDor.Xls.OLE
 				stack.Push(new object[] { rootSID, root });
 			}
 			// количество элементов каталога на сектор
-			int xdirlistcount = csectors / 128;
+			int entriesPerSector = sectorSize / 128;
 			Hashtable visited = new Hashtable();
 			while(stack.Count > 0)
 			{
@@ -157,26 +157,26 @@ namespace ValraDor.Xls.OLE
 				object[] current_node = (object[])stack.Pop();
 				int current_sid = (int)current_node[0];
 				StorageEntry parent_entry = (StorageEntry)current_node[1];
-				if (current_sid < 0 || current_sid / xdirlistcount >= sectors.Count || visited.ContainsKey(current_sid))
+				if (current_sid < 0 || current_sid / entriesPerSector >= sectors.Count || visited.ContainsKey(current_sid))
 				{
 					throw new IOException("Invalid directory entry in OLE2 compound document.");
 				}
 				visited[current_sid] = true;
 				// считывание элемента из каталога
-				int base_id = 512 + csectors * (int)sectors[current_sid / xdirlistcount] + (current_sid % xdirlistcount * 128);
-				int name_len = BitConverter.ToInt16(ole2, base_id + 64);
-				string name = Encoding.Unicode.GetString(ole2, base_id, name_len - 2);
-				int left = BitConverter.ToInt32(ole2, base_id + 68);
+				int entryOffset = 512 + sectorSize * (int)sectors[current_sid / entriesPerSector] + (current_sid % entriesPerSector * 128);
+				int name_len = BitConverter.ToInt16(ole2, entryOffset + 64);
+				string name = Encoding.Unicode.GetString(ole2, entryOffset, name_len - 2);
+				int left = BitConverter.ToInt32(ole2, entryOffset + 68);
 				if (left != SIDMarkers.FreeSID)
 				{
 					stack.Push(new object[] { left, parent_entry });
 				}
-				int right = BitConverter.ToInt32(ole2, base_id + 72);
+				int right = BitConverter.ToInt32(ole2, entryOffset + 72);
 				if (right != SIDMarkers.FreeSID)
 				{
 					stack.Push(new object[] { right, parent_entry });
 				}
-				EntryType entry_type = (EntryType)ole2[base_id + 66];
+				EntryType entry_type = (EntryType)ole2[entryOffset + 66];
 				if (entry_type != EntryType.Empty)
 				{
 					switch(entry_type)
@@ -184,44 +184,44 @@ namespace ValraDor.Xls.OLE
 						case EntryType.RootStorage:
 							break;
 						case EntryType.UserStorage:
-							int sid_child = BitConverter.ToInt32(ole2, base_id + 76);
-							StorageEntry strg = new StorageEntry();
+							int sid_child = BitConverter.ToInt32(ole2, entryOffset + 76);
+							StorageEntry storage = new StorageEntry();
 							if (sid_child != SIDMarkers.FreeSID)
 							{
-								stack.Push(new object[] { sid_child, strg });
+								stack.Push(new object[] { sid_child, storage });
 							}
-							parent_entry.Add(strg, name);
+							parent_entry.Add(storage, name);
 							break;
 						case EntryType.UserStream:
-							int start = BitConverter.ToInt32(ole2, base_id + 116);
-							int size = BitConverter.ToInt32(ole2, base_id + 120);
+							int start = BitConverter.ToInt32(ole2, entryOffset + 116);
+							int size = BitConverter.ToInt32(ole2, entryOffset + 120);
 							if (start != SIDMarkers.EndOfChainSID)
 							{
 								if (size < 0 || size > ole2.Length)
 								{
 									throw new IOException("Invalid stream size in OLE2 compound document.");
 								}
-								byte[] n_data = new byte[size];
-								if (size < sizelimit512)
+								byte[] streamData = new byte[size];
+								if (size < miniStreamCutoff)
 								{
 									int index = 0;
 									while(start != SIDMarkers.EndOfChainSID)
 									{
 										int scopesize = 0;
-										if (index > size / mssectors)
+										if (index > size / miniSectorSize)
 										{
 											throw new IOException("Invalid sector chain in OLE2 compound document.");
 										}
-										if (index == size / mssectors)
+										if (index == size / miniSectorSize)
 										{
-											scopesize = size % mssectors;
+											scopesize = size % miniSectorSize;
 										}
 										else
 										{
-											scopesize = mssectors;
+											scopesize = miniSectorSize;
 										}
 
-										Array.Copy(ole2, (512 + (int)short_sectors[start * mssectors / csectors] * csectors) + (start % (csectors / mssectors) * mssectors), n_data, index * mssectors, scopesize);
+										Array.Copy(ole2, (512 + (int)short_sectors[start * miniSectorSize / sectorSize] * sectorSize) + (start % (sectorSize / miniSectorSize) * miniSectorSize), streamData, index * miniSectorSize, scopesize);
 										start = NextSID(ssats, start);
 										index++;
 									}
@@ -232,26 +232,26 @@ namespace ValraDor.Xls.OLE
 									while(start != SIDMarkers.EndOfChainSID)
 									{
 										int scopesize = 0;
-										if (index > size / csectors)
+										if (index > size / sectorSize)
 										{
 											throw new IOException("Invalid sector chain in OLE2 compound document.");
 										}
-										if (index == size / csectors)
+										if (index == size / sectorSize)
 										{
-											scopesize = size % csectors;
+											scopesize = size % sectorSize;
 										}
 										else
 										{
-											scopesize = csectors;
+											scopesize = sectorSize;
 										}
 
-										Array.Copy(ole2, 512 + (start * csectors), n_data, index * csectors, scopesize);
+										Array.Copy(ole2, 512 + (start * sectorSize), streamData, index * sectorSize, scopesize);
 										start = NextSID(csats, start);
 										index++;
 									}
 								}
 								// добавление объекта typeStream
-								parent_entry.Add(new StreamEntry(n_data), name);
+								parent_entry.Add(new StreamEntry(streamData), name);
 							}
 							break;
 					}
@@ -281,11 +281,11 @@ namespace ValraDor.Xls.OLE
 		public void Save(Stream outputStream)
 		{
 			// размер сектора
-			int csize = (int)Math.Pow(2, 9);
+			int sectorSize = (int)Math.Pow(2, 9);
 			// количество элементов во внешнем SAT секторе
-			int xsectormaxcount = csize / 4;
+			int sidsPerSector = sectorSize / 4;
 			// размер малого сектора
-			int mssectors = (int)Math.Pow(2, 6);
+			int miniSectorSize = (int)Math.Pow(2, 6);
 			// количество SAT-секторов
 			int countsat = 0;
 			// первый SID цепочки SSAT-секторов
@@ -293,7 +293,7 @@ namespace ValraDor.Xls.OLE
 			// количество SSAT-секторов
 			int countssat = 0;
 			// порог размера для малого сектора
-			int sizelimit512 = 4096;
+			int miniStreamCutoff = 4096;
 
 			int firstxsat = SIDMarkers.EndOfChainSID;
 			// количество XSAT-секторов
@@ -321,40 +321,39 @@ namespace ValraDor.Xls.OLE
 			while(stack.Count > 0)
 			{
 				object[] current_node = (object[])stack.Pop();
-				StorageEntry tempss = (StorageEntry)current_node[0];
+				StorageEntry storage = (StorageEntry)current_node[0];
 				int i = (int)current_node[1];
 
-				while(i < tempss.Count)
+				while(i < storage.Count)
 				{
-					DirectoryEntry temp_dir = tempss[i];
-					string key = tempss.GetName(i);
-					if (temp_dir.Type == DirectoryEntry.EntryType.Stream)
+					DirectoryEntry entry = storage[i];
+					if (entry.Type == DirectoryEntry.EntryType.Stream)
 					{
-						byte[] data = (temp_dir as StreamEntry).Data;
+						byte[] data = (entry as StreamEntry).Data;
 
-						if (data.Length < sizelimit512)
+						if (data.Length < miniStreamCutoff)
 						{
-							countsss += (int)Math.Ceiling((double)data.Length / mssectors);
+							countsss += (int)Math.Ceiling((double)data.Length / miniSectorSize);
 							smalls.Add(data);
 						}
 						else
 						{
-							countbss += (int)Math.Ceiling((double)data.Length / csize);
+							countbss += (int)Math.Ceiling((double)data.Length / sectorSize);
 							bigs.Add(data);
 						}
 						sidcounter++;
 						i++;
 					}
-					else if (temp_dir.Type == DirectoryEntry.EntryType.Storage)
+					else if (entry.Type == DirectoryEntry.EntryType.Storage)
 					{
-						if (tempss.Count > i)
+						if (storage.Count > i)
 						{
 							// помещение текущего состояния в стек
-							stack.Push(new object[]{ tempss, i + 1 });
+							stack.Push(new object[]{ storage, i + 1 });
 						}
 
 						// получение вложенного storage-элемента; элемент помещается в контейнер
-						tempss = temp_dir as StorageEntry;
+						storage = entry as StorageEntry;
 						// сброс индекса вложенного элемента
 						i = 0;
 						sidcounter++;
@@ -363,22 +362,22 @@ namespace ValraDor.Xls.OLE
 			}
 
 			int countmiddle = countbss;
-			int countxdir = (int)Math.Ceiling((double)sidcounter * 128 / csize);
+			int countxdir = (int)Math.Ceiling((double)sidcounter * 128 / sectorSize);
 			countmiddle += countxdir;
 
-			int xdirlistcount = csize / mssectors;
+			int miniSectorsPerSector = sectorSize / miniSectorSize;
 			// количество секторов хранилища малых секторов
-			int countstorage = (int)Math.Ceiling((double)countsss / xdirlistcount);
+			int countstorage = (int)Math.Ceiling((double)countsss / miniSectorsPerSector);
 
 			countmiddle += countstorage;
 
-			countssat = (int)Math.Ceiling((double)countsss / xsectormaxcount);
+			countssat = (int)Math.Ceiling((double)countsss / sidsPerSector);
 			countmiddle += countssat;
 
-			while(countsat < (int)Math.Ceiling((double)(countmiddle + countsat + countxsat) / (double)xsectormaxcount))
+			while(countsat < (int)Math.Ceiling((double)(countmiddle + countsat + countxsat) / sidsPerSector))
 			{
-				countsat = (int)Math.Ceiling((double)(countmiddle + countsat + countxsat) / (double)xsectormaxcount);
-				countxsat = (int)Math.Ceiling((double)Math.Max(0, countsat - 109) / (double)(xsectormaxcount - 1));
+				countsat = (int)Math.Ceiling((double)(countmiddle + countsat + countxsat) / sidsPerSector);
+				countxsat = (int)Math.Ceiling((double)Math.Max(0, countsat - 109) / (sidsPerSector - 1));
 			}
 
 			countmiddle += countsat;
@@ -412,7 +411,7 @@ namespace ValraDor.Xls.OLE
 
 			firstcatalog = num;
 
-			Hashtable da_dict = new Hashtable();
+			Hashtable startSectors = new Hashtable();
 
 			using(BinaryWriter bw = new BinaryWriter(outputStream))
 			{
@@ -439,7 +438,7 @@ namespace ValraDor.Xls.OLE
 				// unused (вероятно, это транзакционный сигнатур)
 				bw.Write(0);
 				// порог размера для больших секторов (4096 байт)
-				bw.Write(sizelimit512);
+				bw.Write(miniStreamCutoff);
 				// SID первого SSAT-сектора
 				bw.Write(firstssat);
 				// количество SSA-секторов
@@ -468,9 +467,9 @@ namespace ValraDor.Xls.OLE
 				foreach(byte[] array in bigs)
 				{
 				    bw.Write(array);
-					if (array.Length % csize > 0)
+					if (array.Length % sectorSize > 0)
 					{
-						for(int i = array.Length % csize; i < csize; i++)
+						for(int i = array.Length % sectorSize; i < sectorSize; i++)
 						{
 							bw.Write((sbyte)0);
 						}
@@ -478,22 +477,22 @@ namespace ValraDor.Xls.OLE
 				}
 
                 // запись малых секторов
-				int test = 0;
+				int miniSectorsWritten = 0;
 				foreach(byte[] array in smalls)
 				{
 					bw.Write(array);
-					if (array.Length % mssectors > 0)
+					if (array.Length % miniSectorSize > 0)
 					{
-						for(int i = array.Length % mssectors; i < mssectors; i++)
+						for(int i = array.Length % miniSectorSize; i < miniSectorSize; i++)
 						{
 							bw.Write((sbyte)0);
 						}
 					}
-					test += (int)Math.Ceiling((double)array.Length / (double)mssectors);
+					miniSectorsWritten += (int)Math.Ceiling((double)array.Length / miniSectorSize);
 				}
-				if (test % xdirlistcount > 0)
+				if (miniSectorsWritten % miniSectorsPerSector > 0)
 				{
-					for(int i = (test % xdirlistcount) * mssectors; i < csize; i++)
+					for(int i = (miniSectorsWritten % miniSectorsPerSector) * miniSectorSize; i < sectorSize; i++)
 					{
 						bw.Write((sbyte)0);
 					}
@@ -507,11 +506,11 @@ namespace ValraDor.Xls.OLE
 				{
 					for(int i = 0; i < countxsat; i++)
 					{
-						for(int j = 0; j < xsectormaxcount - 1; j++)
+						for(int j = 0; j < sidsPerSector - 1; j++)
 						{
-							if (i * (xsectormaxcount - 1) + j < countsat - 109)
+							if (i * (sidsPerSector - 1) + j < countsat - 109)
 							{
-								bw.Write(firstsat + (i * (xsectormaxcount - 1)) + j + 109);
+								bw.Write(firstsat + (i * (sidsPerSector - 1)) + j + 109);
 							}
 							else
 							{
@@ -533,8 +532,8 @@ namespace ValraDor.Xls.OLE
 				num = 1;
 				foreach(byte[] array in bigs)
 				{
-					da_dict[array] = num - 1;
-					for(int i = 0; i < (int)Math.Ceiling((double)array.Length / csize) - 1; i++)
+					startSectors[array] = num - 1;
+					for(int i = 0; i < (int)Math.Ceiling((double)array.Length / sectorSize) - 1; i++)
 					{
 						bw.Write(num);
 						num++;
@@ -586,9 +585,9 @@ namespace ValraDor.Xls.OLE
 
 				bw.Write(SIDMarkers.EndOfChainSID);
 
-				if (countmiddle % xsectormaxcount > 0)
+				if (countmiddle % sidsPerSector > 0)
 				{
-					for(int i = countmiddle % xsectormaxcount; i < xsectormaxcount; i++)
+					for(int i = countmiddle % sidsPerSector; i < sidsPerSector; i++)
 					{
 						bw.Write(SIDMarkers.FreeSID);
 					}
@@ -602,11 +601,11 @@ namespace ValraDor.Xls.OLE
 						if (array.Length == 0)
 						{
 							// пустой поток не занимает малых секторов и не имеет записей в SSAT
-							da_dict[array] = SIDMarkers.EndOfChainSID;
+							startSectors[array] = SIDMarkers.EndOfChainSID;
 							continue;
 						}
-						da_dict[array] = num - 1;
-						for(int i = 0; i < (int)Math.Ceiling((double)array.Length / mssectors) - 1; i++)
+						startSectors[array] = num - 1;
+						for(int i = 0; i < (int)Math.Ceiling((double)array.Length / miniSectorSize) - 1; i++)
 						{
 							bw.Write(num);
 							num++;
@@ -615,9 +614,9 @@ namespace ValraDor.Xls.OLE
 						num++;
 					}
 
-					if (countsss % xsectormaxcount > 0)
+					if (countsss % sidsPerSector > 0)
 					{
-						for(int i = countsss % xsectormaxcount; i < xsectormaxcount; i++)
+						for(int i = countsss % sidsPerSector; i < sidsPerSector; i++)
 						{
 							bw.Write(SIDMarkers.FreeSID);
 						}
@@ -626,7 +625,7 @@ namespace ValraDor.Xls.OLE
 
                 // Запись главного каталога
 				RedBlackTree tree = GetTree(this);
-				int orPosition = 0;
+				int lastEntrySID = 0;
                 // очередь для обработки элементов каталога
 				Queue items = new Queue();
 				// запись элемента Root
@@ -652,12 +651,12 @@ namespace ValraDor.Xls.OLE
 				}
 				else
 				{
-					bw.Write(++orPosition);
+					bw.Write(++lastEntrySID);
 					items.Enqueue(tree.Root);
 				}
 				// Clsid
-				bw.Write(((long)(0)));
-				bw.Write(((long)(0)));
+				bw.Write((long)0);
+				bw.Write((long)0);
 				// UserFlags
 				bw.Write(0);
 				// when created
@@ -666,7 +665,7 @@ namespace ValraDor.Xls.OLE
 				// когда изменен последний раз
 				bw.Write((long)(ts.TotalMilliseconds * 10000));
 				bw.Write(firststoragesector);
-				bw.Write(countsss * mssectors);
+				bw.Write(countsss * miniSectorSize);
                 // зарезервировано
 				bw.Write(0);
 
@@ -704,7 +703,7 @@ namespace ValraDor.Xls.OLE
 					}
 					else
 					{
-						bw.Write(++orPosition);
+						bw.Write(++lastEntrySID);
 						items.Enqueue(node.Left);
 					}
 					// правый SID
@@ -714,7 +713,7 @@ namespace ValraDor.Xls.OLE
 					}
 					else
 					{
-						bw.Write(++orPosition);
+						bw.Write(++lastEntrySID);
 						items.Enqueue(node.Right);
 					}
 					// Dir SID
@@ -727,7 +726,7 @@ namespace ValraDor.Xls.OLE
 						}
 						else
 						{
-							bw.Write(++orPosition);
+							bw.Write(++lastEntrySID);
 							items.Enqueue(sub_tree.Root);
 						}
 					}
@@ -736,8 +735,8 @@ namespace ValraDor.Xls.OLE
 						bw.Write(SIDMarkers.FreeSID);
 					}
 					// Clsid
-					bw.Write(((long)(0)));
-					bw.Write(((long)(0)));
+					bw.Write((long)0);
+					bw.Write((long)0);
 					// UserFlags
 					bw.Write(0);
 					// когда создан
@@ -749,7 +748,7 @@ namespace ValraDor.Xls.OLE
 					if (node.Entry.Type == DirectoryEntry.EntryType.Stream)
 					{
 						StreamEntry se = node.Entry as StreamEntry;
-						bw.Write((int)da_dict[se.Data]);
+						bw.Write((int)startSectors[se.Data]);
 						bw.Write(se.Data.Length);
 					}
 					else
@@ -762,9 +761,9 @@ namespace ValraDor.Xls.OLE
 				}
 
 				// запись пустых сегментов
-				if (sidcounter % (csize / 128) > 0)
+				if (sidcounter % (sectorSize / 128) > 0)
 				{
-					for(int i = sidcounter % (csize / 128) * 128; i < csize; i += 4)
+					for(int i = sidcounter % (sectorSize / 128) * 128; i < sectorSize; i += 4)
 					{
 						bw.Write(0);
 					}
@@ -796,7 +795,7 @@ namespace ValraDor.Xls.OLE
 			outputStream.Write(Encoding.Unicode.GetBytes(name));
 			for(int i = name.Length; i < 32; i++)
 			{
-				outputStream.Write((short)(0));
+				outputStream.Write((short)0);
 			}
 		}
 
