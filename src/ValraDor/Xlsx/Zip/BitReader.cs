@@ -84,7 +84,6 @@ namespace ValraDor.Xlsx.Zip
 			// keep only the bits up to the last one still needed
 			buffer = tempBuffer & ((1 << 8 - tempBufferBits + bitsLeftToPeek) - 1);
 			// drop the bits that were already consumed from this byte
-			value = 0 + value;
 			buffer >>= 8 - tempBufferBits;
 			// move the remaining bits into place above the bits already collected
 			value = value + (buffer << bitsHad);

@@ -38,7 +38,7 @@ namespace ValraDor.Xlsx.Zip
 				nextCode[bits] = code;
 			}
 			// the tree is persisted as an int array
-			firstTree = new int[1 << longest];
+			tree = new int[1 << longest];
 			for (int value = 0; value < codeLengths.Length; value++)
 			{
 				int codeLength = codeLengths[value];
@@ -52,18 +52,16 @@ namespace ValraDor.Xlsx.Zip
 						int end = (i + 1) << (longest - codeLength);
 						while (start < end)
 						{
-							firstTree[BitReverse(start++, longest)] = lookup;
+							tree[BitReverse(start++, longest)] = lookup;
 						}
 					}
 					else if (codeLength == longest)
 					{
-						var test = BitReverse(i, longest);
-						firstTree[test] = lookup;
+						tree[BitReverse(i, longest)] = lookup;
 					}
 				}
 			}
 		}
-		// constructor
 		/// <summary>
 		/// Reverses the order of the lowest 'length' bits of a value.
 		/// </summary>
@@ -84,7 +82,6 @@ namespace ValraDor.Xlsx.Zip
 			}
 			return value;
 		}
-		// BitReverse
 		/// <summary>
 		/// Symbol represents all the values that are used in the deflated format. It is a literal that needs mapping by the InflaterHuffman class.
 		/// </summary>
@@ -92,19 +89,16 @@ namespace ValraDor.Xlsx.Zip
 		/// <returns>An integer value that representts a final value in the final decompressed byte array</returns>
 		public int  GetSymbol(BitReader reader)
 		{
-			int lookahead, symbol;
-			lookahead = reader.PeekBits(System.Math.Min(longest, reader.Available));
-			int
-			code = firstTree[lookahead],
-				length = code & 15;
+			int lookahead = reader.PeekBits(System.Math.Min(longest, reader.Available));
+			int code = tree[lookahead];
+			int length = code & 15;
 			reader.DropBits(length);
-			symbol = code >> 4;
-			return symbol;
+			return code >> 4;
 		}
 		static InflaterHuffman fixedLiteral = null;
 		static InflaterHuffman fixedDist = null;
-		int[] firstTree;
-		int longest = 15;
+		int[] tree;
+		int longest = MaxBitLength;
 		/// <summary>
 		/// Property to get the static Fixed Literjal Huffman tree
 		/// </summary>
@@ -136,9 +130,7 @@ namespace ValraDor.Xlsx.Zip
 				}
 				return fixedLiteral;
 			}
-			// get
 		}
-		// FixedLiteral
 		/// <summary>
 		/// Static distance Huffman tree
 		/// </summary>
@@ -158,9 +150,6 @@ namespace ValraDor.Xlsx.Zip
 				}
 				return fixedDist;
 			}
-			// get
 		}
-		// FixedDist
 	}
-	// InflaterHuffman
 }

@@ -94,17 +94,17 @@ namespace ValraDor.Xlsx.Zip
 						uncompSize = BitConverter.ToUInt32(bytes, record + 24);
 					}
 					byte[] compData = reader.ReadBytes((int)compSize);
-					byte[] data2 = null;
+					byte[] content = null;
 					if (method == 8)
 					{
-						data2 = Inflate(compData, (int)uncompSize);
+						content = Inflate(compData, (int)uncompSize);
 					}
 					else
 					{
-						data2 = compData;
+						content = compData;
 					}
 					nameLookup[name] = files.Count;
-					files.Add(data2);
+					files.Add(content);
 					if ((flags & 8) != 0)
 					{
 						// skip the data descriptor: its signature, where it has one, the CRC and the two sizes
@@ -205,7 +205,7 @@ namespace ValraDor.Xlsx.Zip
 				{
 					finalBlock = true;
 				}
-				HuffmanMode mode = (HuffmanMode)(byte)reader.ReadBits(2);
+				HuffmanMode mode = (HuffmanMode)reader.ReadBits(2);
 				// works as a switch, we don't want to muddle it up with the unpacking
 				if (mode == HuffmanMode.NoCompression)
 				{
@@ -221,10 +221,10 @@ namespace ValraDor.Xlsx.Zip
 				else
 				{
 					InflaterHuffman lencode = null;
-					InflaterHuffman codeLength = null;
+					InflaterHuffman distcode = null;
 					if (mode == HuffmanMode.DynTree)
 					{
-						int numberOfLiLengthCodes = reader.ReadBits(5) + 257;
+						int numberOfLiteralLengthCodes = reader.ReadBits(5) + 257;
 						int numberOfDistanceCodes = reader.ReadBits(5) + 1;
 						int blCodes = reader.ReadBits(4) + 4;
 						int[] codeLengths = new int[19];
@@ -235,14 +235,14 @@ namespace ValraDor.Xlsx.Zip
 						InflaterHuffman huffman = new InflaterHuffman(codeLengths);
 						codeLengths = null; // not needed anymore
 						// one sequence of code lengths, as a repeat may run on from the literal/length codes into the distance codes
-						int[] lengths = ReadLens(reader, huffman, numberOfLiLengthCodes + numberOfDistanceCodes);
-						lencode = new InflaterHuffman(lengths[..numberOfLiLengthCodes]);
-						codeLength = new InflaterHuffman(lengths[numberOfLiLengthCodes..]);
+						int[] lengths = ReadLens(reader, huffman, numberOfLiteralLengthCodes + numberOfDistanceCodes);
+						lencode = new InflaterHuffman(lengths[..numberOfLiteralLengthCodes]);
+						distcode = new InflaterHuffman(lengths[numberOfLiteralLengthCodes..]);
 					}
 					else
 					{
 						lencode = InflaterHuffman.FixedLiteral;
-						codeLength = InflaterHuffman.FixedDist;
+						distcode = InflaterHuffman.FixedDist;
 					}
 					int symbol = 0;
 					do
@@ -260,7 +260,7 @@ namespace ValraDor.Xlsx.Zip
 							{
 								length += reader.ReadBits(extra);
 							}
-							symbol = codeLength.GetSymbol(reader);
+							symbol = distcode.GetSymbol(reader);
 							int distance = DistanceCodes[symbol];
 							extra = DistanceExtra[symbol];
 							if (extra > 0)
