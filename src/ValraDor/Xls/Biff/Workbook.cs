@@ -61,8 +61,8 @@ namespace ValraDor.Xls.Biff {
 			SheetNames = new string[Count];
 
 			int t = 0;
-			for(int tbsi = 0; tbsi < sheetCount; tbsi++) {
-				var boundSheet = workbookGlobals.Sheets[tbsi] as BoundSheet;
+			for(int sheetIndex = 0; sheetIndex < sheetCount; sheetIndex++) {
+				var boundSheet = workbookGlobals.Sheets[sheetIndex] as BoundSheet;
 				// only read the visible sheets,
 				// which are worksheets, no chart sheets, VBA modules or Excel 4 macrosheets
 				if(boundSheet.Visibility == BoundSheet.VisibilitySetting.Visible && boundSheet.Type == BoundSheet.SheetType.Worksheet) {

@@ -77,8 +77,8 @@ namespace ValraDor.Xls.Biff {
 						pos += 2;
 						Size += length + 4;
 
-						var narByte = new Continue(data, pos, length);
-						SST.Append(narByte);
+						var cont = new Continue(data, pos, length);
+						SST.Append(cont);
 						type = (Record.RecordType) BitConverter.ToUInt16(data, pos + length);
 					}
 					SST.ReadStrings(this);

@@ -33,7 +33,7 @@ namespace ValraDor.Xls.Biff.Cells {
 		/// <returns>The number.</returns>
 		public static double Decode(uint encodedValue) {
 			double val;
-			RKType type = (RKType) (byte) (encodedValue & 0x00000003);
+			RKType type = (RKType) (encodedValue & 0x00000003);
 			if ((type & RKType.Integer) == RKType.Integer) {
 				val = (int) (((int) encodedValue) & 0xFFFFFFFC) >> 2;
 			}

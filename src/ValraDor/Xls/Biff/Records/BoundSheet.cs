@@ -8,14 +8,14 @@ namespace ValraDor.Xls.Biff.Records {
 	internal class BoundSheet: Record {
 		private int streamPos;
 		private SheetType type;
-		private VisibilitySetting visibilty;
+		private VisibilitySetting visibility;
 		private string name;
 
 		public BoundSheet(byte[] data, int offset, int size, WorkbookGlobals globals) : base(data, offset, size) {
 			streamPos = BitConverter.ToInt32(data, offset);
-			visibilty = (VisibilitySetting) data[offset + 4];
+			visibility = (VisibilitySetting) data[offset + 4];
 			type = (SheetType) data[offset + 5];
-			int length = (int) data[offset + 6];
+			int length = data[offset + 6];
 			//Biff5 uses an ANSI name, Biff8 uses a unicode name.
 			if(globals.Version == WorkbookGlobals.BiffVersion.Biff8) {
 				var unicodeName = new UnicodeString(data, offset + 7, length, globals);
@@ -52,7 +52,7 @@ namespace ValraDor.Xls.Biff.Records {
 			get{return type;}
 		}
 		public VisibilitySetting Visibility {
-			get{return visibilty;}
+			get{return visibility;}
 		}
 		public string Name {
 			get{return name;}

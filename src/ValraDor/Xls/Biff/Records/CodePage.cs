@@ -9,7 +9,7 @@ namespace ValraDor.Xls.Biff.Records {
 		private Encoding encoding;
 
 		public CodePage(byte[] data, int offset, int size) : base(data, offset, size) {
-			encoding=Encoding.GetEncoding((int)BitConverter.ToUInt16(data,offset));
+			encoding=Encoding.GetEncoding(BitConverter.ToUInt16(data,offset));
 		}
 
 		public Encoding Encoding {

@@ -11,13 +11,13 @@ namespace ValraDor.Xls.Biff.Records {
 			if(globals.Version == WorkbookGlobals.BiffVersion.Biff8) {
 				firstUsedRow = (int) BitConverter.ToUInt32(data, offset);
 				firstUnusedRow = (int) BitConverter.ToUInt32(data, offset + 4);
-				firstUsedColumn = (int)BitConverter.ToUInt16(data, offset + 8);
-				firstUnusedColumn = (int) BitConverter.ToUInt16(data, offset + 10);
+				firstUsedColumn = BitConverter.ToUInt16(data, offset + 8);
+				firstUnusedColumn = BitConverter.ToUInt16(data, offset + 10);
 			} else {
-				firstUsedRow = (int) BitConverter.ToUInt16(data, offset);
-				firstUnusedRow = (int) BitConverter.ToUInt16(data, offset + 2);
-				firstUsedColumn = (int) BitConverter.ToUInt16(data, offset + 4);
-				firstUnusedColumn = (int) BitConverter.ToUInt16(data, offset + 6);
+				firstUsedRow = BitConverter.ToUInt16(data, offset);
+				firstUnusedRow = BitConverter.ToUInt16(data, offset + 2);
+				firstUsedColumn = BitConverter.ToUInt16(data, offset + 4);
+				firstUnusedColumn = BitConverter.ToUInt16(data, offset + 6);
 			}
 		}
 

@@ -17,7 +17,7 @@ namespace ValraDor.Xls.Biff.Records {
 				var unicodeString = new UnicodeString(data, offset + 4, length, globals);
 				formatString = unicodeString.Value;
 			} else {
-				int length = (int) data[offset + 2];
+				int length = data[offset + 2];
 				formatString = globals.Encoding.GetString(data, offset + 3, length);
 			} 
 			ReadFormatString(formatString);

@@ -40,7 +40,7 @@ namespace ValraDor.Xls.Biff.Records {
 				offset += name.Size;
 			}
 			else {
-				nameString = Encoding.ASCII.GetString(data, offset, (int) stringLength);
+				nameString = Encoding.ASCII.GetString(data, offset, stringLength);
 				offset += stringLength;
 			}
 
