@@ -4,7 +4,7 @@ using System.Globalization;
 
 namespace ValraDor.Common {
 	/// <summary>
-	/// This class provides an AdoNet compliant interface (IDataReader and IDataRecord) to a workbook:
+	/// This class provides an ADO.NET compliant interface (IDataReader and IDataRecord) to a workbook:
 	/// each worksheet is a result set, each row a record, and each cell a field holding the cell's text.
 	/// </summary>
 	public class SpreadsheetDataReader : IDataReader {

@@ -3,7 +3,7 @@ using System.IO;
 
 namespace ValraDor.Xls {
 	/// <summary>
-	/// This class provides an AdoNet compliant interface (IDataReader and IDataRecord) to a Microsoft(r) Excel 95 - Excel 2003 (XLS) file.
+	/// This class provides an ADO.NET compliant interface (IDataReader and IDataRecord) to a Microsoft(r) Excel 95 - Excel 2003 (XLS) file.
 	/// </summary>
 	public sealed class XlsDataReader : ValraDor.Common.SpreadsheetDataReader {
 		#region Constructors

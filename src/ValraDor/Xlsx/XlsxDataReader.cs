@@ -3,7 +3,7 @@ using System.IO;
 
 namespace ValraDor.Xlsx {
 	/// <summary>
-	/// This class provides an AdoNet compliant interface (IDataReader and IDataRecord) to a Microsoft(r) Excel 2007+ (XLSX) file.
+	/// This class provides an ADO.NET compliant interface (IDataReader and IDataRecord) to a Microsoft(r) Excel 2007+ (XLSX) file.
 	/// </summary>
 	public sealed class XlsxDataReader : ValraDor.Common.SpreadsheetDataReader {
 		#region Constructors
